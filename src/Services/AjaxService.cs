@@ -29,7 +29,7 @@ namespace dordanix.Services
     {
         public static String GENERAL_ERROR = "Non è stato possibile completare l'operazione. Potrebbe essere un problema di rete, o il server potrebbe essere sovraccarico. Si prega di ritentare più tardi.";
 
-        static string BASE_URL = "https://portal.example/ETWebServices.svc/";
+        static string BASE_URL = Environment.GetEnvironmentVariable("DORDANIX_BASE_URL") ?? "https://portal.example/ETWebServices.svc/";
         static string MAIN_SERVICE = "GetService";
 
         /// <summary>

@@ -168,7 +168,7 @@ namespace dordanix.Services
             WebResponseContent result = await RemoteWebService.getEcoData(ContextService.current_location_bean.id);
             if (result.valid_response)
             {
-                SimpleResponse sr = new SimpleResponse().load(result.content);
+                List<string> sr = new SimpleResponse().load(result.content);
 
                 var all_data = JsonHandler.jsonRawListToListListString(sr[0]);
 
@@ -219,7 +219,7 @@ namespace dordanix.Services
             WebResponseContent response = await RemoteWebService.getMessages();
             if (response.valid_response)
             {
-                SimpleResponse sr = new SimpleResponse().load(response.content);
+                List<string> sr = new SimpleResponse().load(response.content);
                 ContextService.messages = new List<UserMessage>();
 
                 var all_data = JsonHandler.jsonRawListToListListString(sr[0]);

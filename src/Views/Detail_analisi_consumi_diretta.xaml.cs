@@ -235,7 +235,7 @@ namespace dordanix.Views
 
             Image graph_pic = new Image()
 	        {
-	            Source = ImageSource.FromResource(getProperGraphPicResource(p), null),
+	            Source = ImageSource.FromResource(getProperGraphPicResource(p)),
 	            Aspect = Aspect.AspectFill
 	        };
 

@@ -10,6 +10,9 @@ namespace dordanix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Detail_analisi_stagione_in_corso : ContentPage
     {
+        public static int row_definition_size;
+        public static string remote_navigation_Label = "";
+
         Analisi_stagionale_in_corso ViewModel;
 
 

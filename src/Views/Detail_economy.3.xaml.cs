@@ -1,4 +1,3 @@
-using Tabs.Model;
 using Microcharts;
 using SkiaSharp;
 using dordanix.Tools;
@@ -7,9 +6,13 @@ using Xamarin.Forms.Xaml;
 
 namespace dordanix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Detail_economy : ContentPage
     {
+        ScrollView page_top_level;
+        Label LocationLabel, LabelStimaData;
+        Grid warnZone, disclaimerBox, LayoutForToolBoxes;
+        Frame resume_container;
+
         /// <summary>
         /// Page resources take precedence over application resources; a key found in neither throws
         /// from the application dictionary lookup.
@@ -42,7 +45,7 @@ namespace dordanix.Views
             var buttonSeparator = new Style(typeof(Frame));
             buttonSeparator.Setters.Add(new Setter { Property = View.MarginProperty, Value = new Thickness(35, 0) });
             buttonSeparator.Setters.Add(new Setter { Property = VisualElement.BackgroundColorProperty, Value = opaque });
-            buttonSeparator.Setters.Add(new Setter { Property = Layout.PaddingProperty, Value = new Thickness(0) });
+            buttonSeparator.Setters.Add(new Setter { Property = Xamarin.Forms.Layout.PaddingProperty, Value = new Thickness(0) });
             buttonSeparator.Setters.Add(new Setter { Property = Frame.HasShadowProperty, Value = false });
             Resources.Add("ButtonSeparator", buttonSeparator);
 

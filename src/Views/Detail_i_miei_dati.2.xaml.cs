@@ -10,6 +10,10 @@ namespace dordanix.Views
 {
 	public partial class Detail_i_miei_dati : ContentPage
 	{
+		ScrollView page_top_level;
+		Label LocationLabel, Condominio, Indirizzo, Civico, Citta, Interno, Piano, Scala, Inquilino, Proprietario;
+		CustomEntry nome_locazione;
+
 		/// <summary>
 		/// Rows 0-7 are fixed, row 8 (the name entry) takes the remaining height, rows 9-11 hold
 		/// the save button, and each of the nine fields uses three rows from 12 to 38. Every row

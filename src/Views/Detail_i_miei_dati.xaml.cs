@@ -65,7 +65,7 @@ namespace dordanix.Views
             if(String.IsNullOrWhiteSpace(nome_locazione.Text)) {
                 await DisplayAlert("Campo non valido.", "Inerite un valore valido per procedere con il salvataggio.", "Ok");
             } else {
-                RemoteWebService.LocationsStringResult update_name_result = await RemoteWebService.updateLocationName(nome_locazione.Text, current_location_info.id, ContextService.Useremail);
+                WebResponseContent update_name_result = await RemoteWebService.updateLocationName(nome_locazione.Text, current_location_info.id, ContextService.Useremail);
                 // Local state (context, header, menu title, cache file) is changed only after the
                 // server confirms. On failure nothing local changes.
                 if(update_name_result.valid_response) {
