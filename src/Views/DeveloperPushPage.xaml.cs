@@ -35,7 +35,11 @@ namespace dordanix.Views
 
         private void showPushes()
         {
-            
+            pushes_list.Children.Clear();
+            foreach (String push in stored_push)
+            {
+                pushes_list.Children.Add(new Xamarin.Forms.Label { Text = push, FontSize = 14 });
+            }
         }
 
         private void showChannels()
