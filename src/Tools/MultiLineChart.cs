@@ -1,1 +1,0 @@
-namespace dordanix.Tools { public class MultiLineChart : Microcharts.LineChart { public static void setParameters(float a, float b){} public void SetRows(System.Collections.Generic.List<dordanix.Models.ChartTripleValue> r){} } }
