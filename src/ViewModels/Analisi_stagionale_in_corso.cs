@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using dordanix.Models;
 using dordanix.Services;
@@ -42,7 +41,8 @@ namespace dordanix.ViewModels
             Headers = dates.Count > 0 ? dates[0].Labels : new string[3];
 
             MultiLineChart chart = (MultiLineChart)ChartService.getChart("mline");
-            chart.SetRows(Rows);
+            chart.Rows = Rows;
+            chart.ColumnNames = Headers;
             Chart = chart;
 
             LocationName = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
@@ -55,7 +55,7 @@ namespace dordanix.ViewModels
             return ok;
         }
 
-        void OnPropertyChanged([CallerMemberName] string name = null)
+        void OnPropertyChanged(string name)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
