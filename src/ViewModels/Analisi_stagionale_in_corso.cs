@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
@@ -38,7 +39,7 @@ namespace dordanix.ViewModels
             Rows = IsRoom ? DataService.GetAnalysisDataByRooms().FindAll(row => row.sub_header_name == RoomName) : DataService.GetAnalysisData();
 
             List<DataAnalisysDates> dates = DataService.GetDatesForAnalysis();
-            Headers = dates.Count > 0 ? dates[0].Labels : new string[3];
+            Headers = dates.Count > 0 ? Array.ConvertAll(dates[0].Labels, label => label.Replace("\\/", "-")) : new string[3];
 
             MultiLineChart chart = (MultiLineChart)ChartService.getChart("mline");
             chart.Rows = Rows;
