@@ -136,7 +136,7 @@ namespace dordanix.Views
 			// Relative change of the current season over the previous one: 100 and 115 give
 			// 100/115 - 1 = -0.1304, shown as -13.05%. A zero previous value with a nonzero
 			// current one gives infinity, which the page shows as no comparison.
-			double consumption_p = ((1.0 - (res.values [0] *1.0) / (res.values [1] * 1.0))*-1.0);
+			double consumption_p = (res.values [0] *1.0) / (res.values [1] * 1.0) - 1.0;
 			new_consume.Text = res.values [0].ToString();
 			old_consume.Text = res.values [1].ToString();
 			date_Label.Text = dordanix.Services.ContextService.getFormattedDate();

@@ -142,7 +142,7 @@ namespace dordanix.Views
             // Gives the fractional change values[0]/values[1] - 1, e.g. 100/115 - 1 ≈ -0.1304. A
             // zero previous reading with a nonzero current one gives infinity, which the caller
             // shows as "no comparison".
-            double diff = ((1-((one_consume.values[0] *1.0)/(one_consume.values[1]*1.0)))*-1);
+            double diff = (one_consume.values[0] *1.0)/(one_consume.values[1]*1.0) - 1;
             new_consume.Text = one_consume.values[0].ToString();
             old_consume.Text = one_consume.values[1].ToString();
             date_Label.Text = ContextService.getFormattedDate();
