@@ -375,7 +375,7 @@ namespace dordanix.Views
             if (diff != 0)
             {
                 string pm = diff > 0 ? "+" : "-";
-                tl.Text = pm + "€ " + diff.ToString("0.#####").Replace(" ", "").Replace("-", "");
+                tl.Text = pm + "€ " + formatLabel(diff.ToString("0.#####").Replace(" ", "").Replace("-", ""));
                 tl.TextColor = diff < 0 ? Color.Green : Color.Red;
 
                 return;
