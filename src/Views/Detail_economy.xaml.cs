@@ -109,11 +109,11 @@ namespace dordanix.Views
 
             // Total cost = consumption share + fixed share, for example 850,5 + 120 = 970,5.
             double totalCost = totalEuro + quotaInfo;
-            List<string> result = new List<string>() { "UC " + formatLabel(totalUnitaEuro.ToString()), "€ " + formatLabel(quotaInfo.ToString()), "€ " + formatLabel(totalEuro.ToString()), "€ " + formatLabel(totalCost.ToString()) };
+            List<string> result = new List<string>() { "UC " + formatLabel(totalUnitaEuro.ToString("0.#####")), "€ " + formatLabel(quotaInfo.ToString("0.#####")), "€ " + formatLabel(totalEuro.ToString("0.#####")), "€ " + formatLabel(totalCost.ToString("0.#####")) };
 
             // The sign is removed before formatting and added back in front of the euro sign,
             // giving "+€ 12,5" or "-€ 12,5".
-            string varLbl = formatLabel(totalVariationEuro.ToString().Replace("-",""));
+            string varLbl = formatLabel(totalVariationEuro.ToString("0.#####").Replace("-",""));
             string varLblPreSymble = totalVariationEuro > 0 ? "+€ " + varLbl : "-€ " + varLbl;
             // A zero variation shows "--". getResumeBox checks for this exact text.
             if (totalVariationEuro == 0)
