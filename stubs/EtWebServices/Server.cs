@@ -90,11 +90,12 @@ namespace EtWebServices
             return server;
         }
 
-        public void Reset()
+        /// Back to the seed, or to the state held by another data file (a test's).
+        public void Reset(string file = null)
         {
             lock (this)
             {
-                data = JsonSerializer.Deserialize<Data>(File.ReadAllText(dataFile), Options);
+                data = JsonSerializer.Deserialize<Data>(File.ReadAllText(file ?? dataFile), Options);
                 sessions.Clear();
             }
         }
