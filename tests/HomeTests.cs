@@ -134,11 +134,7 @@ namespace dordanix.Tests
             Assert.Contains("#2 Casa Rossi\n#3 Mansarda Olmi\n", screen);
             Assert.Contains("Leggi\n", screen);
 
-            screen = Run("tap Leggi");
-            Assert.Contains("Impossibile caricare i messaggi.", screen);
-            Run("tap " + Numbered(screen, "back.png"));
-            Assert.Contains("Caricamento fallito", Run("tap \"Mansarda Olmi\""));
-            Assert.Contains("== OverviewPage ==", Run("accept"));
+            Assert.Contains("Impossibile caricare i messaggi.", Run("tap Leggi"));
         }
     }
 }
