@@ -1,6 +1,7 @@
 // Stand-in for the web service the app calls, ETWebServices.svc (single endpoint GetService, see shared/DESIGN.md
 // "The web service, as the app reads it"), on loopback. State lives in memory, seeded from data.json; every reply
 // is computed from it and from the request. Archives and instructions are served as tiny PDFs under /files/NAME.
+// Run by itself, it prints its address (for DORDANIX_BASE_URL) and serves until it is stopped.
 #pragma warning disable CS0649 // fields filled from data.json
 using System;
 using System.Collections;
@@ -101,6 +102,12 @@ namespace EtWebServices
         }
 
         public void Stop() => listener.Close();
+
+        public static void Main()
+        {
+            Console.WriteLine(Start().BaseUrl);
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        }
 
         async Task Loop()
         {
