@@ -23,10 +23,16 @@ namespace Microcharts
             var origin = CalculateYOrigin(itemSize.Height, headerHeight);
             var points = CalculatePoints(itemSize, origin, headerHeight);
 
-            DrawPointAreas(canvas, points, origin);
+            DrawUnderPoints(canvas, points, itemSize, origin);
             DrawPoints(canvas, points);
             DrawFooter(canvas, points, itemSize, height, footerHeight);
             DrawValueLabel(canvas, points, itemSize, height, labelSizes);
+        }
+
+        /// <summary>What lies under the points: here the column of each point, a line or bars in the subclasses.</summary>
+        protected virtual void DrawUnderPoints(SKCanvas canvas, SKPoint[] points, SKSize itemSize, float origin)
+        {
+            DrawPointAreas(canvas, points, origin);
         }
 
         /// <summary>Bounds of each entry's ValueLabel at LabelTextSize (empty when it has none).</summary>
@@ -165,20 +171,10 @@ namespace Microcharts
             PointAreaAlpha = 0;
         }
 
-        public override void DrawContent(SKCanvas canvas, int width, int height)
+        protected override void DrawUnderPoints(SKCanvas canvas, SKPoint[] points, SKSize itemSize, float origin)
         {
-            var labelSizes = MeasureValueLabels();
-            var footerHeight = CalculateFooterHeight(labelSizes);
-            var headerHeight = CalculateHeaderHeight(labelSizes);
-            var itemSize = CalculateItemSize(width, height, footerHeight, headerHeight);
-            var origin = CalculateYOrigin(itemSize.Height, headerHeight);
-            var points = CalculatePoints(itemSize, origin, headerHeight);
-
             DrawPointAreas(canvas, points, origin);
             DrawLine(canvas, points);
-            DrawPoints(canvas, points);
-            DrawFooter(canvas, points, itemSize, height, footerHeight);
-            DrawValueLabel(canvas, points, itemSize, height, labelSizes);
         }
 
         /// <summary>Joins consecutive points; each segment takes the colour of the entry it starts from.</summary>
@@ -201,19 +197,9 @@ namespace Microcharts
             PointSize = 0;
         }
 
-        public override void DrawContent(SKCanvas canvas, int width, int height)
+        protected override void DrawUnderPoints(SKCanvas canvas, SKPoint[] points, SKSize itemSize, float origin)
         {
-            var labelSizes = MeasureValueLabels();
-            var footerHeight = CalculateFooterHeight(labelSizes);
-            var headerHeight = CalculateHeaderHeight(labelSizes);
-            var itemSize = CalculateItemSize(width, height, footerHeight, headerHeight);
-            var origin = CalculateYOrigin(itemSize.Height, headerHeight);
-            var points = CalculatePoints(itemSize, origin, headerHeight);
-
             DrawBars(canvas, points, itemSize, origin);
-            DrawPoints(canvas, points);
-            DrawFooter(canvas, points, itemSize, height, footerHeight);
-            DrawValueLabel(canvas, points, itemSize, height, labelSizes);
         }
 
         /// <summary>A bar of the item's width from each point to origin, in the entry's colour.</summary>
