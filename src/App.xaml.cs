@@ -184,8 +184,9 @@ namespace dordanix
                 }
                 return true;
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                DebugService.log(ex);
                 return false;
             }
         }

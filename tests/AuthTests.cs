@@ -26,6 +26,7 @@ namespace dordanix.Tests
             Assert.Matches("^[0-9a-f]{32}$", Stored("token"));
             Assert.Contains("\"Casa Rossi\"", Stored("all_user_data"));
             Assert.Equal("mario.rossi@example.it", Stored("last_valid_email"));
+            Assert.DoesNotContain("mario123", Stored("password"));
         }
 
         [Fact]
@@ -37,6 +38,8 @@ namespace dordanix.Tests
             Assert.Contains("Le credenziali inserite non sono valide", screen);
             Assert.Contains("== LoginPage ==", Run("accept"));
             Assert.Equal("", Stored("token"));
+
+            Assert.Contains("Le credenziali inserite non sono valide", Login("mario.rossi@example.info"));
         }
 
         [Fact]
@@ -75,7 +78,10 @@ namespace dordanix.Tests
             Assert.Contains("Codice richiesto", Register("30130002"));
             Assert.Contains("== RegisterRadPage ==", Run("accept"));
             Assert.DoesNotContain(Server.Users, u => u.Email == "anna.verdi@example.it");
-            string screen = Run("type Codice 4821", "tap " + Numbered(Phone.Screen(), "white_icons.done.png"));
+            string done = Numbered(Phone.Screen(), "white_icons.done.png");
+            Assert.Contains("Codice errato", Run("type Codice 1111", "tap " + done));
+            Assert.Contains("== RegisterRadPage ==", Run("accept"));
+            string screen = Run("type Codice 4821", "tap " + done);
             Assert.Contains("Registrazione completata", screen);
             Assert.Contains("== LoginPage ==", Run("accept"));
             Assert.Equal(new[] { 13 }, Server.Users.Single(u => u.Email == "anna.verdi@example.it").Flats);
@@ -95,7 +101,15 @@ namespace dordanix.Tests
         public void PasswordRecoveryForAKnownEmailIsDoneAndAnUnknownOneFails()
         {
             Phone.Start();
+            ShowAgain(() => Phone.App.MainPage);
+            var pages = new List<string>();
+            Phone.Main.Invoke(() =>
+            {
+                Phone.App.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage") pages.Add(Phone.App.MainPage.GetType().Name); };
+                return 0;
+            });
             string done = Numbered(Run("tap \"Clicca qui\""), "white_icons.done.png");
+            Assert.Equal(new[] { "PasswordRecoveryPage" }, pages);
             string screen = Run("type E-Mail nessuno@example.it", "tap " + done);
             Assert.Contains(AjaxService.GENERAL_ERROR, screen);
             Assert.Contains("== PasswordRecoveryPage ==", Run("accept"));

@@ -119,6 +119,13 @@ namespace dordanix.Tests
             screen = Run("tap " + After(screen, "Il mio condominio", "Consumi Storici"));
             Assert.Contains("== Detail_consumi_storici_condominio ==", screen);
             Assert.NotEqual(File.ReadAllBytes(flat), File.ReadAllBytes(AssertChartDrawn(screen)));
+
+            string file = Path.Combine(DataFolder, "seed-six-seasons.json");
+            string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"));
+            File.WriteAllText(file, seed.Replace("\"2021/22\": 1150", "\"2018/19\": 1300, \"2019/20\": 1250, \"2020/21\": 1200, \"2021/22\": 1150"));
+            Server.Reset(file);
+            OpenFlat();
+            AssertChartDrawn(Menu("Consumi Storici"));
         }
 
         [Fact]
@@ -130,6 +137,9 @@ namespace dordanix.Tests
             Assert.Contains("SOGGIORNO\nRegolazione", screen);
             Assert.Contains("Abituale\nStima fine stagione\n672,0 UC\n571,20 €\nVariazione\n--", screen);
             Assert.Contains("UC 1.264\nQuota millesimi\n€ 42,5\nQuota consumo\n€ 1.074,4\nTotale\n€ 1.116,9\nVariazione\n--", screen);
+            screen = ShowAgain(() => ((Xamarin.Forms.FlyoutPage)Phone.App.MainPage).Detail);
+            Assert.Single(Regex.Matches(screen, "SOGGIORNO"));
+            Assert.Contains("UC 1.264\nQuota millesimi", screen);
 
             screen = Run("tap " + After(screen, "SOGGIORNO", "plus.png"));
             Assert.Contains("+1C°\nStima fine stagione\n739,2 UC\n628,32 €\nVariazione\n+€ 57,12", screen);

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using dordanix.Views;
 using EtWebServices;
+using Xamarin.Forms;
 using Xunit;
 
 namespace dordanix.Tests
@@ -28,6 +30,8 @@ namespace dordanix.Tests
             Assert.True(Phone.Main.Invoke(() => Phone.App.MainPage is Explorer));
             screen = Run("tap " + Numbered(screen, "menu.png"));
             Assert.Contains("== MenuPage ==\nCasa Rossi\n", screen);
+            screen = ShowAgain(() => ((FlyoutPage)Phone.App.MainPage).Flyout);
+            Assert.Single(Regex.Matches(screen, "Elenco Ripartitori"));
 
             Run("tap " + Numbered(screen, "home.png"));
             var pages = new List<string>();

@@ -61,6 +61,13 @@ namespace dordanix.Tests
             throw new Xunit.Sdk.XunitException("nothing numbered holds " + part + " on:\n" + screen);
         }
 
+        /// <summary>Shows the page again as a platform does when it comes back to it (it disappears and appears once more); returns the screen.</summary>
+        protected string ShowAgain(Func<Xamarin.Forms.Page> page)
+        {
+            Phone.Main.Invoke(() => { Xamarin.Forms.Page shown = page(); shown.SendDisappearing(); shown.SendAppearing(); return 0; });
+            return Phone.Screen();
+        }
+
         protected string Stored(string name)
         {
             string path = Path.Combine(DataFolder, name + ".txt");

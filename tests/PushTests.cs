@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using dordanix.Tools;
 using System.Threading;
 using Plugin.FirebasePushNotification;
 using Xunit;
@@ -46,6 +48,10 @@ namespace dordanix.Tests
             Assert.Contains("[phone] notification id=0 title=Per Mario body=Letture pronte", Push("push email=Mario.Rossi@example.it;title=Per Mario;body=Letture pronte;id=77"));
             Assert.DoesNotContain("[phone] notification", Push("push email=laura.bianchi@example.it;title=Per Laura;body=x"));
             Assert.DoesNotContain("[phone] notification", Push("push title=Per nessuno;body=y"));
+            WaitOutPause();
+            lastPush = DateTime.Now;
+            Phone.Main.Invoke(() => { new PushNotificationsHandler().OnReceived(new Dictionary<string, object> { ["email"] = "mario.rossi@example.it", ["title"] = "Senza suono", ["sound"] = null }); return 0; });
+            Assert.Contains("[phone] notification id=2 title=Dopo", Push("push email=mario.rossi@example.it;title=Dopo;body=z"));
 
             string screen = Run("tap Aggiorna");
             Assert.Contains("title: Per Mario | body: Letture pronte | id: 77 |  |  |  |  push has been accepted.", screen);
@@ -60,6 +66,13 @@ namespace dordanix.Tests
             Login();
             Assert.Contains("[phone] notification id=0 title=DORDANIX body=Hai dei nuovi messaggi non letti.", Push("poll"));
             Assert.DoesNotContain("[phone] notification", Push("poll"));
+
+            Run("tap Leggi");
+            Assert.DoesNotContain("[phone] notification", Push("poll"));
+            Server.Reset();  // the messages unread again, and a new session to be had
+            Run("tap " + Numbered(Phone.Screen(), "back.png"), "tap Disconnetti");
+            Login();
+            Assert.Contains("[phone] notification id=1 title=DORDANIX", Push("poll"));
 
             Run("tap Disconnetti");
             System.IO.File.Delete(System.IO.Path.Combine(DataFolder, "known_unreads.txt"));

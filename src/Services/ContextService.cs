@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 using Xamarin.Forms;
 
 using dordanix.Models;
@@ -22,6 +23,32 @@ namespace dordanix.Services
         public static string Useremail { get; set; }
         public static string UserName { get; set; }
         public static string Password { get; set; }
+
+        /// <summary>
+        /// What is stored for a password: a random salt and its salted PBKDF2 hash, "salt:hash" in
+        /// Base64, so the device's files never hold the password itself.
+        /// </summary>
+        public static string hashPassword(string password)
+        {
+            byte[] salt = new byte[16];
+            using (var random = RandomNumberGenerator.Create()) random.GetBytes(salt);
+            return Convert.ToBase64String(salt) + ":" + hashPassword(password, salt);
+        }
+
+        static string hashPassword(string password, byte[] salt)
+        {
+            using (var pbkdf2 = new Rfc2898DeriveBytes(password ?? "", salt, 10000))
+                return Convert.ToBase64String(pbkdf2.GetBytes(32));
+        }
+
+        /// <summary>
+        /// Whether password is the one whose hashPassword text is stored; never for an empty store.
+        /// </summary>
+        public static bool passwordMatches(string stored, string password)
+        {
+            string[] salt_hash = stored.Split(':');
+            return salt_hash.Length == 2 && hashPassword(password, Convert.FromBase64String(salt_hash[0])) == salt_hash[1];
+        }
         
         public static string SessionToken { get; set; }
         public static string base64Image { get; set; }

@@ -17,11 +17,12 @@ namespace dordanix.Services
 
         /// <summary>
         /// Loads the whole "diretta" response but reads only bodies from index 2 onward, which hold
-        /// the second-page rows. Returns false when the response was valid and true when it was
-        /// not.
+        /// the second-page rows, into the store that was current when it was called. Returns false
+        /// when the response was valid and true when it was not.
         /// </summary>
         public static async Task<bool> initDirettaStep_2(int target_id)
         {
+            DirettaDataStore store = ContextService.diretta_data;
             WebResponseContent result = await RemoteWebService.getDataDirettaAll(target_id);
             if (result.valid_response)
             {
@@ -32,7 +33,7 @@ namespace dordanix.Services
                 {
                     DebugService.log(simple_bodies[i]);
 
-                    initDirettaSecondPage(simple_bodies[i]);
+                    initDirettaSecondPage(simple_bodies[i], store);
                 }
                 return false;
             }
@@ -43,25 +44,25 @@ namespace dordanix.Services
         }
         /// <summary>
         /// Resets the store before either request, so both fill the same fresh DirettaDataStore.
-        /// The second-page load starts without being awaited, so its rows may arrive before or
-        /// after this method returns. Returns false when the response was valid and true when it
-        /// was not.
+        /// The second-page load runs beside the first page's and is awaited before this method
+        /// returns. Returns false when both responses were valid and true when one was not.
         /// </summary>
         public static async Task<bool> initDirettaSteps(int target_id) 
         {
-            ContextService.diretta_data = new DirettaDataStore();
-            initDirettaStep_2(target_id);
+            DirettaDataStore store = ContextService.diretta_data = new DirettaDataStore();
+            Task<bool> second_page = initDirettaStep_2(target_id);
             WebResponseContent result = await RemoteWebService.getDataDiretta(target_id, "First Page");
+            bool second_page_failed = await second_page;
             if (result.valid_response)
             {
                 List<string> simple_bodies = json_response_as_lists(result.content);
                 DebugService.log(simple_bodies[0]);
 
-                initDirettaDate(simple_bodies[0]);
+                initDirettaDate(simple_bodies[0], store);
                 DebugService.log(simple_bodies[1]);
 
-                initDirettaFirstPage(simple_bodies[1]);
-                return false;
+                initDirettaFirstPage(simple_bodies[1], store);
+                return second_page_failed;
             }
             else
             {
@@ -72,14 +73,14 @@ namespace dordanix.Services
         /// Reads only the first cell of the first row. An empty body has no rows, so indexing it
         /// throws.
         /// </summary>
-        static void initDirettaDate(String data) 
+        static void initDirettaDate(String data, DirettaDataStore store) 
         {
             List<String[]> list_ar = stringToListArray(data);
             // Each escaped slash becomes a dash, so a date written with escaped slashes comes out
             // with dashes.
-            ContextService.diretta_data.data_analisys = list_ar[0][0].Replace("\\/", "-");
+            store.data_analisys = list_ar[0][0].Replace("\\/", "-");
         }
-        static void initDirettaFirstPage(String data) 
+        static void initDirettaFirstPage(String data, DirettaDataStore store) 
         {
             List<String[]> list_ar = stringToListArray(data);
             foreach (var item in list_ar)
@@ -89,7 +90,7 @@ namespace dordanix.Services
                     Label = item[0],
                     stringValue = item[1]
                 };
-                ContextService.diretta_data.FirstPageData.Add(diretta_data);
+                store.FirstPageData.Add(diretta_data);
             }
         }
         /// <summary>
@@ -97,7 +98,7 @@ namespace dordanix.Services
         /// concatenation matches a stored row is dropped, so the first occurrence wins. Every row
         /// needs at least 5 columns.
         /// </summary>
-        static void initDirettaSecondPage(String data)
+        static void initDirettaSecondPage(String data, DirettaDataStore store)
         {
             List<String[]> list_ar = stringToListArray(data);
 
@@ -112,7 +113,7 @@ namespace dordanix.Services
                     percent = item[4]
                 };
                 bool exists = false;
-                foreach (var existing in ContextService.diretta_data.SecondPageData)
+                foreach (var existing in store.SecondPageData)
                 {
                     if (existing.button_name + existing.name == diretta_data.button_name + diretta_data.name)
                     {
@@ -121,7 +122,7 @@ namespace dordanix.Services
                 }
                 if (!exists)
                 {
-                    ContextService.diretta_data.SecondPageData.Add(diretta_data);
+                    store.SecondPageData.Add(diretta_data);
                 }
             }
         }
@@ -133,22 +134,22 @@ namespace dordanix.Services
         /// </summary>
         public static async Task<bool> initDirettaAll(int target_id)
         {
-            ContextService.diretta_data = new DirettaDataStore();
+            DirettaDataStore store = ContextService.diretta_data = new DirettaDataStore();
             WebResponseContent result = await RemoteWebService.getDataDirettaAll(target_id);
             if (result.valid_response)
             {
                 List<string> simple_bodies = json_response_as_lists(result.content);
                 DebugService.log(simple_bodies[0]);
 
-                initDirettaDate(simple_bodies[0]);
+                initDirettaDate(simple_bodies[0], store);
                 DebugService.log(simple_bodies[1]);
 
-                initDirettaFirstPage(simple_bodies[1]);
+                initDirettaFirstPage(simple_bodies[1], store);
                 for (int i=2; i<simple_bodies.Count; i++)
                 {
                     DebugService.log(simple_bodies[i]);
 
-                    initDirettaSecondPage(simple_bodies[i]);
+                    initDirettaSecondPage(simple_bodies[i], store);
                 }
                 return false;
             }

@@ -56,6 +56,7 @@ namespace dordanix.Services
                     // folder is overwritten.
                     System.IO.Directory.CreateDirectory(download_dir);
                     WebClient client = new WebClient();
+                    client.DownloadFileCompleted += (sender, e) => client.Dispose();
                     String path = Path.Combine(download_dir, fname);
                     client.DownloadFileAsync(new Uri(uri), path);
                     break;

@@ -30,7 +30,7 @@ namespace dordanix.Services
         /// <summary>
         /// Runs only when a token is stored. Raises a local notification only when the unread count
         /// differs from the last count it stored, so repeated polls with the same count stay
-        /// silent. Always returns 0.
+        /// silent; a count of 0 clears the stored one. Always returns 0.
         /// </summary>
         public async static Task<int> pool()
         {
@@ -53,6 +53,11 @@ namespace dordanix.Services
                         var pnh = new PushNotificationsHandler();
                         pnh.launchLocalNotification("DORDANIX", "Hai dei nuovi messaggi non letti.", "Clicca per accedere all'app.");
                     }
+                }
+                else
+                {
+                    // Nothing unread: the next unread messages are new, whatever their count.
+                    FileIoService.Write("known_unreads", "");
                 }
             }
 

@@ -41,11 +41,12 @@ namespace dordanix.Tools
             // entryList ordered by label
             Entries = Entries.OrderBy(o => o.Label).ToList();
             // After sorting, the palette index counts down from Count - 1, so with three entries
-            // the labels get colors[2], colors[1] and colors[0] in label order.
+            // the labels get colors[2], colors[1] and colors[0] in label order. Past five entries,
+            // the first ones all get the last colour.
             for (int i = 0; i < Entries.Count(); i++)
             {
                 Entry e = Entries.ElementAt(i);
-                int index = (Entries.Count() - i - 1);
+                int index = Math.Min(Entries.Count() - i - 1, colors.Length - 1);
                 if (index < 0)
                 {
                     index = 0;

@@ -68,7 +68,7 @@ namespace dordanix.Tools {
             }
 
             if (semantic == "E-Mail") {
-                regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+                regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
             }
             if (semantic == "Numero di telefono") {
                 regex =

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 namespace dordanix.Tools {
     /// <summary>
-    /// Builds and reads JSON-like text with plain string handling. Values are not escaped, so
-    /// quotes inside the input pass into the output as they are.
+    /// Builds and reads JSON-like text with plain string handling. Parameter values are escaped,
+    /// so quotes, backslashes and line breaks inside the input stay inside their string.
     /// </summary>
     public static class JsonHandler {
 
@@ -17,10 +17,24 @@ namespace dordanix.Tools {
             foreach (var tuple in tuple_list) {
                 string comma = "";
                 if (tuple_list.IndexOf(tuple) != tuple_list.Count - 1) { comma = ","; }
-                json += @"{""Key"": """ + tuple[0] + @""" , ""Value"": """ + tuple[1] + @"""}" + comma + "\n";
+                json += @"{""Key"": """ + tuple[0] + @""" , ""Value"": """ + jsonEscape(tuple[1]) + @"""}" + comma + "\n";
             }
             json += "]";
             return json;
+        }
+
+        /// <summary>
+        /// The text as it stands inside a JSON string: quote and backslash escaped, control
+        /// characters as \u escapes. Null gives "".
+        /// </summary>
+        private static string jsonEscape(string value) {
+            string escaped = "";
+            foreach (char c in value ?? "") {
+                if (c == '"' || c == '\\') { escaped += "\\" + c; }
+                else if (c < ' ') { escaped += "\\u" + ((int)c).ToString("x4"); }
+                else { escaped += c; }
+            }
+            return escaped;
         }
 
         /// <summary>
@@ -70,10 +84,13 @@ namespace dordanix.Tools {
             string[] parameters_a = { "],[",  };
             string[] parameters_b = { ",",  };
             foreach (string values_array_a in json_list.Split(parameters_a, StringSplitOptions.RemoveEmptyEntries)) {
-                string[] values_array_b = values_array_a.Replace("[", "").Replace("]", "").Split(parameters_b, StringSplitOptions.RemoveEmptyEntries);
+                string[] values_array_b = values_array_a.Trim('[', ']').Split(parameters_b, StringSplitOptions.RemoveEmptyEntries);
                 var split_text = new List<string>();
                 string tmp_accumulator = "";
-                foreach (string value in values_array_b) {
+                foreach (string cell in values_array_b) {
+                    // A space after a comma between cells is not part of the next cell; inside a
+                    // quoted cell that holds commas it is.
+                    string value = tmp_accumulator.Length == 0 ? cell.TrimStart() : cell;
                     //if true one block normal
                     if (value.Substring(0, 1) == "\"" && value.Substring(value.Length - 1, 1) == "\"" && tmp_accumulator.Length == 0) {
                         split_text.Add(value);
@@ -100,12 +117,13 @@ namespace dordanix.Tools {
         /// <summary>
         /// Finds the key text anywhere in the string, then the next ':'. A value that opens with {
         /// or [ is returned as the whole balanced block. Otherwise the characters up to the next
-        /// comma are returned, including quotes and spaces.
+        /// comma are returned, including quotes and spaces. A key not in the string gives "".
         /// </summary>
         private static string extractValueForKey(string searched, string key) {
             int i = 0;
             string value = "";
 
+            if (searched.IndexOf(key, StringComparison.Ordinal) < 0) { return value; }
             i = moveIndexToNextMatchFor(searched, key, i);
             i = moveIndexToNextMatchFor(searched, ":", i)+1;
 

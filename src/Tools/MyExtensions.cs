@@ -37,8 +37,8 @@ namespace dordanix.Tools {
                 .ToList();
 
             // The names are padded to the longest one: 8 characters gives "{0,-8} : {1}". With no
-            // qualifying property, Max throws InvalidOperationException.
-            var format = string.Format("{{0,-{0}}} : {{1}}", properties.Max(prp => prp.Name.Length));
+            // qualifying property the report is empty.
+            var format = string.Format("{{0,-{0}}} : {{1}}", properties.Select(prp => prp.Name.Length).DefaultIfEmpty().Max());
 
             return string.Join(Environment.NewLine,
                 properties.Select(prop =>

@@ -84,8 +84,7 @@ namespace dordanix.Tools
             string buffer = "Received push:\n\n";
             foreach (var p in parameters)
             {
-                // A null value throws here and aborts handling before the pause is cleared.
-                buffer += p.Key.ToString() + ": " + p.Value.ToString() + "\n";
+                buffer += p.Key.ToString() + ": " + p.Value?.ToString() + "\n";
             }
             buffer += "\n\n";
 
@@ -119,7 +118,7 @@ namespace dordanix.Tools
             {
                 parameters_as_string_array.Add(new string[]
                 {
-                    p.Key.ToString(), p.Value.ToString()
+                    p.Key.ToString(), p.Value?.ToString() ?? ""
                 });
             }
             // A push with no email key yields "", which never matches the non-empty active email.

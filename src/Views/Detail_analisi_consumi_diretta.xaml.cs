@@ -99,6 +99,8 @@ namespace dordanix.Views
 
             if (page_data.Count == 0)
             {
+                // A load under way draws the period chosen last when it ends.
+                if (load_spinner.IsVisible) return;
                 load_spinner.IsVisible = true;
                 await DataService.initDirettaStep_2(ContextService.current_location_bean.id);
                 load_spinner.IsVisible = false;

@@ -196,12 +196,14 @@ namespace dordanix.Views
         }
 
         /// <summary>
-        /// Each room box goes into the row given by its position in the sorted eco_data.
+        /// Each room box goes into the row given by its position in the sorted eco_data. The boxes
+        /// of an earlier appearance are removed first.
         /// </summary>
         private void initToolBoxes()
         {
             if (eco_data.Count == 0) return;
 
+            LayoutForToolBoxes.Children.Clear();
             int i = 0;
             foreach (EcoData ed in eco_data)
             {

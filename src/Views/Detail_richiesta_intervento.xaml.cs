@@ -279,6 +279,7 @@ namespace dordanix.Views
             // not compete with it.
             byte[] byteData = new byte[stream.Length];
             stream.Read(byteData, 0, Convert.ToInt32(stream.Length));
+            stream.Dispose();
             // From here on the page measures size by this Base64 text, not by the raw bytes.
             this.imageBase64 = Convert.ToBase64String(byteData);
             this.file_size_current.Text = get_reduced_string_file_size( 1000, "KB") + " (limite " + (this.FIlE_SIZE_KYLOBYTE_LIMIT).ToString()+"KB)";

@@ -17,8 +17,8 @@ namespace dordanix.Views
         {
             base.OnAppearing();
             CallMeOnAppearing.doCallMeOnAppearing();
-            // Nothing clears target, so every appearance appends another six rows below the
-            // earlier ones.
+            // The rows of an earlier appearance are removed first.
+            target.Children.Clear();
             initTarget();
         }
 

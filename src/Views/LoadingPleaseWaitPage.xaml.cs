@@ -92,7 +92,7 @@ namespace dordanix.Views
                 // now get and store the token
                 ContextService.SessionToken = (new Models.ResponseModels.SimpleResponse()).load(response.content)[0].Replace("[", "").Replace("]","").Replace("\"","");
 
-                FileIoService.Write("password", ContextService.Password);
+                FileIoService.Write("password", ContextService.hashPassword(ContextService.Password));
                 FileIoService.Write("token",    ContextService.SessionToken);
                 FileIoService.Write("last_valid_email", ContextService.Useremail);
 
@@ -155,7 +155,7 @@ namespace dordanix.Views
                 // store raw content to disk
                 FileIoService.Write("all_user_data", response.content);
                 // restart data engine
-                DataService.initDataEngine(response.content);
+                return DataService.initDataEngine(response.content);
             }
 
             return response.valid_response;

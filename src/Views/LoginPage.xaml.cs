@@ -36,6 +36,9 @@ namespace dordanix.Views
             CrossFirebasePushNotification.Current.UnsubscribeAll();
             App.channels.Clear();
 
+            // One recognizer each, however often the page appears.
+            credlab.GestureRecognizers.Clear();
+            paslab.GestureRecognizers.Clear();
             var tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.NumberOfTapsRequired = 1;
             tapGestureRecognizer.Tapped += (object sender, EventArgs args) => register(sender, args);

@@ -56,8 +56,8 @@ namespace dordanix.Views
         }
 
         /// <summary>
-        /// Rows are appended on every call, so each time the page appears a second full set of rows
-        /// and children is added below the first.
+        /// The rows of an earlier appearance, from row 2 on, are removed before the menu's rows are
+        /// added again.
         /// </summary>
         protected override void OnAppearing()
         {
@@ -66,6 +66,9 @@ namespace dordanix.Views
             Tools.CallMeOnAppearing.doCallMeOnAppearing();
 
             NameLabel.Text = Services.ContextService.current_location_bean.full_name;
+
+            while (outer_grid_container.RowDefinitions.Count > 2) outer_grid_container.RowDefinitions.RemoveAt(2);
+            while (outer_grid_container.Children.Count > 2) outer_grid_container.Children.RemoveAt(2);
 
             //check condominio diretta
             if (Services.ContextService.current_location_bean.diretta_label.Length > 0)

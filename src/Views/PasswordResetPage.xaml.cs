@@ -32,7 +32,7 @@ namespace dordanix.Views
             if (this.ftools.lockBusy) return;
 
             if (this.inputsAreReady()) {
-                if (FileIoService.Read("password") != this.PasswordCustomEntry.Text) {
+                if (!ContextService.passwordMatches(FileIoService.Read("password"), this.PasswordCustomEntry.Text)) {
                     DisplayAlert("Attenzione", "La vecchia password non è valida.", "Ok");
                 } else if (this.PasswordCustomEntryNew1.Text != this.PasswordCustomEntryNew2.Text) {
                     DisplayAlert("Attenzione", "Le due password devono coincidere.", "Ok");

@@ -109,19 +109,20 @@ namespace dordanix.Views
                 // reply cannot be shown, but the user still goes to login below.
                 if (resp.Count >= 3)
                 {
-                    // positive_response is computed but not used; success and rejection are both
-                    // shown the same way and both lead to login.
+                    // Both are shown the same way; a rejection keeps the user here, with the data
+                    // entered, to retry.
                     bool positive_response = (resp[0] == "1");
                     string title_    = resp[1];
                     string message_  = resp[2];
                     await DisplayAlert(title_, message_, "Ok");
+                    if (!positive_response) return;
                 }//end if
                 else
                 {
                     await DisplayAlert("Risposta incompleta", "Il server ha dato una risposta parziale. Contattate il supporto se il problema persiste.", "Ok");
                 }//end if
-                // Any valid reply, complete or not, ends registration here; only a transport
-                // failure keeps the user on this page.
+                // A success or an incomplete reply ends registration here; a rejection or a
+                // transport failure keeps the user on this page.
                 NavigationService.navigate("LoginPage");
             }
             else

@@ -163,8 +163,8 @@ namespace EtWebServices
         }
 
         /// Body: { "Name" : "<service>", "Parameters" : [{"Key": "<k>" , "Value": "<v>"}, ...] }, Parameters either the
-        /// array or a string holding it. The app writes values unescaped (a quote or a new line in a ticket's text), so
-        /// when the body is not JSON its own layout is read as it is.
+        /// array or a string holding it. A body that is not JSON (values written unescaped, a quote or a new line in a
+        /// ticket's text) has its own layout read as it is.
         static (string, Dictionary<string, string>) ParseRequest(string text)
         {
             var parameters = new Dictionary<string, string>();
