@@ -11,12 +11,7 @@ namespace dordanix.Tests
         public void TheRightPasswordLoadsTheUsersDataAndStoresTheSession()
         {
             Phone.Start();
-            var pages = new List<string>();
-            Phone.Main.Invoke(() =>
-            {
-                Phone.App.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage") pages.Add(Phone.App.MainPage.GetType().Name); };
-                return 0;
-            });
+            List<string> pages = PagesShown();
             string screen = Login();
             Assert.Equal(new[] { "LoadingPleaseWaitPage", "OverviewPage" }, pages);
             Assert.Contains("== OverviewPage ==", screen);
@@ -102,12 +97,7 @@ namespace dordanix.Tests
         {
             Phone.Start();
             ShowAgain(() => Phone.App.MainPage);
-            var pages = new List<string>();
-            Phone.Main.Invoke(() =>
-            {
-                Phone.App.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage") pages.Add(Phone.App.MainPage.GetType().Name); };
-                return 0;
-            });
+            List<string> pages = PagesShown();
             string done = Numbered(Run("tap \"Clicca qui\""), "white_icons.done.png");
             Assert.Equal(new[] { "PasswordRecoveryPage" }, pages);
             string screen = Run("type E-Mail nessuno@example.it", "tap " + done);

@@ -34,12 +34,7 @@ namespace dordanix.Tests
             Assert.Single(Regex.Matches(screen, "Elenco Ripartitori"));
 
             Run("tap " + Numbered(screen, "home.png"));
-            var pages = new List<string>();
-            Phone.Main.Invoke(() =>
-            {
-                Phone.App.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage") pages.Add(Phone.App.MainPage.GetType().Name); };
-                return 0;
-            });
+            List<string> pages = PagesShown();
             screen = Run("tap \"Mansarda Olmi\"");
             Assert.Equal(new[] { "DirettaLoadingPage", "Explorer" }, pages);
             Assert.Contains("== Detail_consumo_corrente_diretta ==\n#1 [image-button dordanix.Assets.Images.blue_icons.menu.png]\nMansarda Olmi\n", screen);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using EtWebServices;
 using Phone;
@@ -59,6 +60,18 @@ namespace dordanix.Tests
                 if (line.StartsWith("#") && line.Contains(part)) return line.Substring(0, line.IndexOf(' '));
             }
             throw new Xunit.Sdk.XunitException("nothing numbered holds " + part + " on:\n" + screen);
+        }
+
+        /// <summary>The names of the pages the app makes its main page from now on, filled as it does.</summary>
+        protected List<string> PagesShown()
+        {
+            var pages = new List<string>();
+            Phone.Main.Invoke(() =>
+            {
+                Phone.App.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage") pages.Add(Phone.App.MainPage.GetType().Name); };
+                return 0;
+            });
+            return pages;
         }
 
         /// <summary>Shows the page again as a platform does when it comes back to it (it disappears and appears once more); returns the screen.</summary>
