@@ -1,12 +1,15 @@
+using System;
+using Xamarin.Forms;
+
 namespace dordanix.Views
 {
-    public partial class Detail_economy : global::Xamarin.Forms.ContentPage
+    public partial class Detail_economy : ContentPage
     {
         /// <summary>
         /// Resets the warning and disclaimer state, then reruns the appearing logic to refresh
         /// content.
         /// </summary>
-        private void reload(global::System.Object sender, global::System.EventArgs e)
+        private void reload(object sender, EventArgs e)
         {
             warnZone.IsVisible = false;
             disclaimerBox.Opacity = 1;
