@@ -82,8 +82,8 @@ namespace dordanix.Tests
         {
             int tickets = Server.Tickets.Count;
             Photo(480, true);
-            string screen = OpenFromMenu("Richiesta Intervento");
-            screen = Run("tap Invia");
+            OpenFromMenu("Richiesta Intervento");
+            string screen = Run("tap Invia");
             Assert.Contains("ATTENZIONE\nScegliere il tipo di intervento tra i seguenti:\n• Display spento\n• Segnale di errore a display\n"
                 + "• Ripartitore distaccato dal radiatore\n• Radiatore sostituito/modificato\n• Altro\n", screen);
             Assert.DoesNotContain("[button Invia]", screen);
@@ -144,7 +144,8 @@ namespace dordanix.Tests
                     "Chiamata Diretta", "Detail_chiama" }),
             };
             Phone.Start();
-            string screen = Login();
+            Login();
+            string screen;
             foreach (var (flat, first, entries) in menus)
             {
                 screen = Run("tap \"" + flat + "\"");

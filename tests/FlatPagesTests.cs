@@ -113,12 +113,12 @@ namespace dordanix.Tests
             OpenFlat();
             string screen = Menu("Consumi Storici");
             Assert.Contains("== Detail_consumi_storici_miei ==", screen);
-            string flat = AssertChartDrawn(screen);
+            string flatChart = AssertChartDrawn(screen);
 
             screen = Run("tap #1");
             screen = Run("tap " + After(screen, "Il mio condominio", "Consumi Storici"));
             Assert.Contains("== Detail_consumi_storici_condominio ==", screen);
-            Assert.NotEqual(File.ReadAllBytes(flat), File.ReadAllBytes(AssertChartDrawn(screen)));
+            Assert.NotEqual(File.ReadAllBytes(flatChart), File.ReadAllBytes(AssertChartDrawn(screen)));
 
             string file = Path.Combine(DataFolder, "seed-six-seasons.json");
             string seed = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json"));

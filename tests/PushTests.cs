@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using dordanix.Tools;
 using System.Threading;
 using Plugin.FirebasePushNotification;
@@ -75,7 +76,7 @@ namespace dordanix.Tests
             Assert.Contains("[phone] notification id=1 title=DORDANIX", Push("poll"));
 
             Run("tap Disconnetti");
-            System.IO.File.Delete(System.IO.Path.Combine(DataFolder, "known_unreads.txt"));
+            File.Delete(Path.Combine(DataFolder, "known_unreads.txt"));
             Assert.DoesNotContain("[phone] notification", Push("poll"));
         }
 

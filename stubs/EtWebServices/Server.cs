@@ -192,7 +192,7 @@ namespace EtWebServices
             string Arg(string key) => parameters.TryGetValue(key, out var value) && value != null ? value : throw new HttpError(400);
             User Caller() => sessions.TryGetValue(Arg("SessionToken"), out var user) ? user : throw new HttpError(401);
             Flat FlatArg() => int.TryParse(Arg("idUnitaImmobiliare"), out int id) ? FlatById(id) ?? throw new HttpError(404) : throw new HttpError(400);
-            var ok = Main(Row("ok"));
+            var ok = MainReply(Row("ok"));
             switch (service)
             {
                 case "Logon":
@@ -201,7 +201,7 @@ namespace EtWebServices
                     if (user == null || user.Password != Arg("Password")) throw new HttpError(401);
                     string token = Guid.NewGuid().ToString("N");
                     sessions[token] = user;
-                    return Main(Row(token));
+                    return MainReply(Row(token));
                 }
                 case "GetData":
                     return GetData(Caller());
@@ -209,8 +209,8 @@ namespace EtWebServices
                 {
                     var user = Caller();
                     var mine = data.Messages.Where(m => Same(m.To, user.Email)).OrderByDescending(m => m.Sent).ToList();
-                    if (Arg("GetMessageUnread") == "true") return Main(Row(mine.Count(m => !m.Read)));
-                    return Main(mine.Select(m => Row(m.Id, m.Title, m.Body, m.Read, m.Sent.Substring(11),
+                    if (Arg("GetMessageUnread") == "true") return MainReply(Row(mine.Count(m => !m.Read)));
+                    return MainReply(mine.Select(m => Row(m.Id, m.Title, m.Body, m.Read, m.Sent.Substring(11),
                         m.Sent.Substring(8, 2) + "-" + m.Sent.Substring(5, 2) + "-" + m.Sent.Substring(0, 4), "", FlatById(m.Flat)?.Title ?? "")).ToArray());
                 }
                 case "MessageRead":
@@ -255,7 +255,7 @@ namespace EtWebServices
                         Email = user.Email, Category = Arg("Category"), Description = Arg("Description"), Photo = photo.Length,
                     };
                     data.Tickets.Add(ticket);
-                    return Main(Row(ticket.Number));
+                    return MainReply(Row(ticket.Number));
                 }
                 case "Register":
                 case "RegisterRad":
@@ -274,21 +274,21 @@ namespace EtWebServices
         string Register(bool withCode, Func<string, string> Arg)
         {
             string email = Arg("Email").Trim(), serial = Arg("Matricola").Trim();
-            var room = data.Flats.SelectMany(f => f.Rooms.Select(r => (flat: f, room: r))).FirstOrDefault(x => serial != "" && x.room.Serial == serial);
+            var match = data.Flats.SelectMany(f => f.Rooms.Select(r => (flat: f, room: r))).FirstOrDefault(x => serial != "" && x.room.Serial == serial);
             object[] refusal =
                 !new[] { email, Arg("Name"), Arg("Surname"), Arg("Number"), Arg("CodiceFisc") }.All(Plain) ? Row("0", "Dati non validi", "Controlla i dati inseriti")
                 : UserByEmail(email) != null ? Row("0", "Email già registrata", "Usa il recupero della password")
-                : room.room == null ? Row("0", "Matricola sconosciuta", "Controlla la matricola del ripartitore")
-                : room.room.Code != null && !withCode ? Row("1", "Codice richiesto", "Inserisci il codice del ripartitore")
-                : room.room.Code != null && Arg("CodiceRad").Trim() != room.room.Code ? Row("0", "Codice errato", "Il codice non corrisponde alla matricola")
+                : match.room == null ? Row("0", "Matricola sconosciuta", "Controlla la matricola del ripartitore")
+                : match.room.Code != null && !withCode ? Row("1", "Codice richiesto", "Inserisci il codice del ripartitore")
+                : match.room.Code != null && Arg("CodiceRad").Trim() != match.room.Code ? Row("0", "Codice errato", "Il codice non corrisponde alla matricola")
                 : null;
-            if (refusal != null) return Main(refusal);
+            if (refusal != null) return MainReply(refusal);
             data.Users.Add(new User
             {
                 Email = email, Password = NewPassword(), Name = Arg("Name").Trim() + " " + Arg("Surname").Trim(), Push = true,
-                Phone = Arg("Number"), FiscalCode = Arg("CodiceFisc"), Flats = { room.flat.Id },
+                Phone = Arg("Number"), FiscalCode = Arg("CodiceFisc"), Flats = { match.flat.Id },
             });
-            return Main(Row(withCode ? "1" : "0", "Registrazione completata", "La password è stata inviata a " + email));
+            return MainReply(Row(withCode ? "1" : "0", "Registrazione completata", "La password è stata inviata a " + email));
         }
 
         string GetData(User user)
@@ -324,7 +324,7 @@ namespace EtWebServices
         /// A row per room: [flat id, building, room number, room, then (uc, euro) for the usual setting, raised 1 to 3,
         /// lowered 1 to 3 and closed (null when the radiator cannot close), quota, rounding, 4 unused, show_buttons].
         /// The season's estimate is the room's consumption so far times the flat's factor; each step is 10%.
-        string Eco(Flat flat) => Main(flat.Rooms.Select((r, i) =>
+        string Eco(Flat flat) => MainReply(flat.Rooms.Select((r, i) =>
         {
             int now = Reading(flat, r)[0];
             var row = new List<object> { flat.Id, flat.Building, i + 1, r.Name };
@@ -428,7 +428,7 @@ namespace EtWebServices
 
         static object[] Row(params object[] cells) => cells;
 
-        static string Main(params object[][] rows) => Reply(("Main", rows));
+        static string MainReply(params object[][] rows) => Reply(("Main", rows));
 
         /// {"Results":[{"Key":"<section>","Value":<rows>},...]}, written as WCF's JSON serializer writes it.
         static string Reply(params (string Key, IEnumerable<object[]> Rows)[] sections) =>

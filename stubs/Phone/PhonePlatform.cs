@@ -195,7 +195,7 @@ namespace Phone
 
         public override Size PixelScreenSize => new Size(822, 1462);
 
-        public override Size ScaledScreenSize => new Size(411, 731);
+        public override Size ScaledScreenSize => new Size(PhoneHost.ScreenWidth, PhoneHost.ScreenHeight);
 
         public override double ScalingFactor => 2;
     }
