@@ -78,14 +78,14 @@ namespace dordanix
         }
 
         /// <summary>
-        /// Despite the parameter name, this receives the "version - build" string. A mismatch is
-        /// written back before returning false, so only one launch per update is forced to log in.
+        /// Receives the "version - build" string. A mismatch is written back before returning false,
+        /// so only one launch per update is forced to log in.
         /// </summary>
-        bool resetTokenTest(string token_)
+        bool resetTokenTest(string app_version)
         {
-            if (FileIoService.Read("reset_token") != token_)
+            if (FileIoService.Read("reset_token") != app_version)
             {
-                FileIoService.Write("reset_token", token_);
+                FileIoService.Write("reset_token", app_version);
                 return false; // dont forget to flush the login mem for the new app version!
             }
             return true;
@@ -114,7 +114,7 @@ namespace dordanix
         /// The stored email is turned into a topic name made only of letters and digits. An empty
         /// stored value returns "" so no topic is subscribed.
         /// </summary>
-        public static string gerEmailFormattedForTopic()
+        public static string getEmailFormattedForTopic()
         {
             string email = FileIoService.Read("last_valid_email");
             if(email == "")
@@ -158,7 +158,7 @@ namespace dordanix
 
         public static async Task<int> registerToEmail()
         {
-            string email = gerEmailFormattedForTopic();
+            string email = getEmailFormattedForTopic();
             if (email == "") return -1;
             registerNewTopic(email);
             return 0;
@@ -166,7 +166,7 @@ namespace dordanix
 
         public static async Task<int> registerBaseChannel()
         {
-            registerNewTopic("general");
+            registerNewTopic(ElviNex.AzureConstants.NotificationCoreChannel);
             return 0;
         }
 

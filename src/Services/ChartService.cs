@@ -49,7 +49,7 @@ namespace dordanix.Services
             List<Microcharts.Entry> entries = new List<Microcharts.Entry>();
             foreach (LabelValue lb in list)
             {
-                Microcharts.Entry e = new Microcharts.Entry((float)lb.value)
+                Microcharts.Entry e = new Microcharts.Entry(lb.value)
                 {
                     Label = lb.Label,
                     ValueLabel = lb.value.ToString()
@@ -68,8 +68,7 @@ namespace dordanix.Services
             {
                 // Entries beyond the colour array reuse its last colour, e.g. 5 entries with 3
                 // colours give colours 0,1,2,2,2. An empty colour array throws.
-                SKColor c = colors[entries.IndexOf(entry) < colors.Length ? entries.IndexOf(entry) : colors.Length - 1];
-                entry.Color = c;
+                entry.Color = colors[entries.IndexOf(entry) < colors.Length ? entries.IndexOf(entry) : colors.Length - 1];
             }
         }
 

@@ -271,8 +271,7 @@ namespace dordanix.Services
             var temparr = input.Split(new String[] { "],[" }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var item in temparr)
             {
-                string temp = item;
-                list_ar.Add(temp.Split(new String[] { "," }, StringSplitOptions.None));
+                list_ar.Add(item.Split(new String[] { "," }, StringSplitOptions.None));
             }
             return list_ar;
         }
@@ -316,12 +315,12 @@ namespace dordanix.Services
         {
             int i = 0;
             String res = "";
-            bool flag = true;
+            bool outside_quotes = true;
             for (; i < raw.Length; i++)
             {
                 if (raw[i] == '\"')
-                    flag = !flag;
-                if (flag && raw[i] == ',')
+                    outside_quotes = !outside_quotes;
+                if (outside_quotes && raw[i] == ',')
                 {
                     res = res + ";";
                 }
@@ -661,11 +660,11 @@ namespace dordanix.Services
         {
             foreach (var user_location in locations)
             {
-                foreach (var storic_update in dates_for_analysis)
+                foreach (var analysis_date in dates_for_analysis)
                 {
-                    if (user_location.id == storic_update.id)
+                    if (user_location.id == analysis_date.id)
                     {
-                        user_location.updateDate = storic_update.updateDate;
+                        user_location.updateDate = analysis_date.updateDate;
                     }
                 }
             }

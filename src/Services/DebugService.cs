@@ -10,14 +10,14 @@ namespace dordanix.Services
     /// </summary>
     public static class DebugService
     {
-        public static int c = 0;
+        public static int counter = 0;
         /// <summary>
         /// Logs the counter, then increments it, so the first call logs 0.
         /// </summary>
         public static void Count() 
         {
-            log(c.ToString());
-            c++;
+            log(counter.ToString());
+            counter++;
         }
 
         public static void log(Exception e) 

@@ -32,7 +32,7 @@ namespace dordanix.Services
         {
             try
             {
-                downloadRoutinePiker(uri, fname, download_type);
+                downloadRoutinePicker(uri, fname, download_type);
             }
             catch (Exception e)
             {
@@ -44,7 +44,7 @@ namespace dordanix.Services
         /// Asks for permissions on every call before choosing a downloader. A download_type other
         /// than the two constants does nothing.
         /// </summary>
-        static void downloadRoutinePiker(string uri, string fname, int download_type) 
+        static void downloadRoutinePicker(string uri, string fname, int download_type) 
         {
             IPermissions permissions = DependencyService.Get<IPermissions>();
             permissions.askPermissions();

@@ -19,7 +19,7 @@ namespace dordanix.Services
 
         public Task CloseAsync()
         {
-            NavigationService.gotToPageRequest();
+            NavigationService.goToPageRequest();
             return Task.CompletedTask;
         }
     }

@@ -28,15 +28,15 @@ namespace dordanix.Services
             }
         }
 
-        public static void presentMenu(bool toggle)
+        public static void presentMenu(bool present)
         {
-            explorer.IsPresented = toggle;
+            explorer.IsPresented = present;
         }
         
-        public static void lockMenu(bool toggle)
+        public static void lockMenu(bool locked)
         {
 
-            explorer.IsGestureEnabled = !toggle;
+            explorer.IsGestureEnabled = !locked;
         }
 
         /// <summary>
@@ -67,12 +67,12 @@ namespace dordanix.Services
             }
             catch(System.Exception e)
             {
-                DebugService.log(e.InnerException?.ToString() + " - " + e.Message.ToString() + ":\n" + e.StackTrace?.ToString());
+                DebugService.log(e.InnerException?.ToString() + " - " + e.Message + ":\n" + e.StackTrace);
             }
         }
 
         /// <summary>
-        /// Stores the name so gotToPageRequest can later navigate to the same page.
+        /// Stores the request so goToPageRequest can later navigate to that page.
         /// </summary>
         public static void navigateAndSetRequest(string name, string request)
         {
@@ -80,7 +80,7 @@ namespace dordanix.Services
             NavigationService.navigate(name);
         }
 
-        public static void gotToPageRequest()
+        public static void goToPageRequest()
         {
             NavigationService.navigate(pageRequest);
         }

@@ -46,7 +46,7 @@ namespace dordanix.ViewModels
             chart.ColumnNames = Headers;
             Chart = chart;
 
-            LocationName = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationName = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
             Date = ContextService.getFormattedDate();
 
             foreach (string name in new[] { nameof(LocationName), nameof(Date), nameof(RoomName), nameof(IsRoom), nameof(IsFlat), nameof(Headers), nameof(Rows), nameof(Chart) })

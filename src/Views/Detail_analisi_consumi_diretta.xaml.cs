@@ -43,7 +43,7 @@ namespace dordanix.Views
 
 	        CallMeOnAppearing.doCallMeOnAppearing();
 
-	        LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+	        LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
 	        date_Label.Text = ContextService.getFormattedDate();
 
 	        resetPage();

@@ -25,7 +25,7 @@ namespace dordanix.Views
             base.OnAppearing();
             CallMeOnAppearing.doCallMeOnAppearing();
 
-            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
 
             data_filler.Children.Clear();
             foreach (Archive archive in DataService.GetArchives())

@@ -25,7 +25,7 @@ namespace dordanix.Views
         {
             base.OnAppearing();
             CallMeOnAppearing.doCallMeOnAppearing();
-            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
             BarChart chart = (BarChart)ChartService.getChart("cbar");
             // Entries are rebuilt on every appearance, so coming back to this page shows fresh
             // data instead of what was loaded the first time.

@@ -20,7 +20,7 @@ namespace dordanix.Views
 		{
 			base.OnAppearing();
 			CallMeOnAppearing.doCallMeOnAppearing();
-			LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+			LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
 			LegendDateLabel.Text = "Lettura al: " + ContextService.getFormattedDate();
 			List<LabelValue> firstPageData = ContextService.diretta_data.FirstPageData;
 			// OnAppearing runs on every visit to this page, so old rows are removed first;

@@ -23,7 +23,7 @@ namespace dordanix.Views
         {
             base.OnAppearing();
             Tools.CallMeOnAppearing.doCallMeOnAppearing();
-            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
             double current = processConsumptionsData(DataService.GetPowerConsumptionsMiei());
             graphPic.Source = ImageSource.FromResource(getProperGraphPicResource(current));
             if (double.IsInfinity(current))

@@ -45,7 +45,7 @@ namespace dordanix.Views
             CallMeOnAppearing.doCallMeOnAppearing();
 
             // Location names are passed with a limit of 25 for the top bar.
-            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
 			LegendDateLabel.Text = "Consumo al: " + ContextService.getFormattedDate();
 
 			// rooms

@@ -32,7 +32,7 @@ namespace dordanix.Views
             CallMeOnAppearing.doCallMeOnAppearing();
             userCanSeeEuroFields = ContextService.current_location_bean.has_euro_economy;
 
-            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
             eco_data = ContextService.eco_data;
             // Sorting by room name fixes the row order used by buildEconomyBox and by the summary,
             // which is placed in the row after the last room.

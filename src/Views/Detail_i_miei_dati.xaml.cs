@@ -26,7 +26,7 @@ namespace dordanix.Views
             base.OnAppearing();
             Tools.CallMeOnAppearing.doCallMeOnAppearing();
 
-            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
             nome_locazione.Text = ContextService.current_location_bean.full_name;
             nome_locazione.TextColor = (Color)Application.Current.Resources["OpaqueBackground"];
             System.Collections.Generic.List<LocationInfo> locations = DataService.GetLocationsInfos();

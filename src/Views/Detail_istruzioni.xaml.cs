@@ -24,7 +24,7 @@ namespace dordanix.Views
             base.OnAppearing();
             CallMeOnAppearing.doCallMeOnAppearing();
 
-            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
 
             data_filler.Children.Clear();
             data_filler.Children.Add(Detail_archivio_rendiconti.buildPdfRow(this, "Istruzioni", "Guida all'uso dei ripartitori", ContextService.InstructionsPdfPath));

@@ -45,7 +45,7 @@ namespace dordanix.Views
 
             DependencyService.Get<IPermissions>().askPermissionsCamera();
 
-            this.LocationLabel.Text =  App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+            this.LocationLabel.Text =  App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
 
 
 

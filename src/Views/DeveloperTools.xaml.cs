@@ -62,7 +62,7 @@ namespace dordanix.Views
         //event on back click
         public void back(object sender, EventArgs e)
         {
-            NavigationService.gotToPageRequest();
+            NavigationService.goToPageRequest();
         }
     }
 }

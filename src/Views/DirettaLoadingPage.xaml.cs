@@ -38,7 +38,7 @@ namespace dordanix.Views
 			Tools.CallMeOnAppearing.doCallMeOnAppearing();
 
 			LegendDateLabel.Text = "Caricamento dati";
-			LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, 25);
+			LocationLabel.Text = App.handleLongTitle(ContextService.current_location_bean.full_name, App.MAX_CHARS_BEFORE_ELLIPSIS);
 			
 			initDiretta();
 		}

@@ -74,7 +74,7 @@ namespace dordanix.Views
         private async void handleUpdateAllAndBack()
         {
             await bootUserData();
-            NavigationService.gotToPageRequest();
+            NavigationService.goToPageRequest();
         }
 
         // attempts to login with the given credentials, if succeeds

@@ -33,7 +33,7 @@ namespace dordanix.Views
 
         void back(object sender, EventArgs e)
         {
-            NavigationService.gotToPageRequest();
+            NavigationService.goToPageRequest();
         }
 
         void go_to_push(object sender, EventArgs e)

@@ -24,7 +24,7 @@ namespace dordanix.Views
         }
         private void back(object sender, EventArgs e)
         {
-             NavigationService.gotToPageRequest();
+             NavigationService.goToPageRequest();
         }
 
         private void Button_Clicked(object sender, EventArgs e)
