@@ -13,9 +13,9 @@ namespace dordanix.Tools
         /// with threshold.
         /// </summary>
         public static void doCallMeOnAppearing() {
-            IMetrics Xdensitymetrics = DependencyService.Get<IMetrics>();
-            double xdpi = Xdensitymetrics.getXdpi();
-            double ydpi = Xdensitymetrics.getYdpi();
+            IMetrics metrics = DependencyService.Get<IMetrics>();
+            double xdpi = metrics.getXdpi();
+            double ydpi = metrics.getYdpi();
             double Xrateo_160 = xdpi / 160;
             double Yrateo_160 = ydpi / 160;
 

@@ -13,7 +13,7 @@ namespace dordanix.Tools
     class CustomBarChart : BarChart
     {
 
-        private static float labeltext;
+        private static float labelSize;
         private static float separatorSize;
         private static float barSep;
 
@@ -25,7 +25,7 @@ namespace dordanix.Tools
         /// </summary>
         public static void setParameters(float labeltextsize, float separatorsize, float barsep)
         {
-            labeltext = labeltextsize;
+            labelSize = labeltextsize;
             separatorSize = separatorsize;
             CustomBarChart.barSep = barsep;
         }
@@ -33,7 +33,7 @@ namespace dordanix.Tools
         public override void DrawContent(SKCanvas canvas, int width, int height)
         {
 
-            LabelTextSize = labeltext;
+            LabelTextSize = labelSize;
             // Margin follows the label size, for example 23 gives 25.3.
             Margin = LabelTextSize * 1.1f;
 

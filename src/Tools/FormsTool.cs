@@ -22,9 +22,8 @@ namespace dordanix.Tools {
         /// </summary>
         public string getInvalidField() {
             foreach (CustomEntry c_entry in c_entry_list) {
-                Entry entry = c_entry;
-                string value = entry.Text;
-                string semantic = entry.Placeholder;
+                string value = c_entry.Text;
+                string semantic = c_entry.Placeholder;
                 if (!isValidField(value, semantic)) {
                     return semantic;
                 }

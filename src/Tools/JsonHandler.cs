@@ -62,8 +62,8 @@ namespace dordanix.Tools {
         /// it. At most 100 segments are used.
         /// </summary>
         public static string extractByPath(string json_string, string json_path) {
-            string[] parameters = { "__" };
-            foreach (string key in json_path.Split(parameters, 100, StringSplitOptions.RemoveEmptyEntries)) {
+            string[] separators = { "__" };
+            foreach (string key in json_path.Split(separators, 100, StringSplitOptions.RemoveEmptyEntries)) {
                 json_string = extractValueForKey(json_string, key);
             }
             return json_string;
@@ -81,13 +81,13 @@ namespace dordanix.Tools {
                 return list;
             }
 
-            string[] parameters_a = { "],[",  };
-            string[] parameters_b = { ",",  };
-            foreach (string values_array_a in json_list.Split(parameters_a, StringSplitOptions.RemoveEmptyEntries)) {
-                string[] values_array_b = values_array_a.Trim('[', ']').Split(parameters_b, StringSplitOptions.RemoveEmptyEntries);
+            string[] row_separators = { "],[",  };
+            string[] cell_separators = { ",",  };
+            foreach (string row in json_list.Split(row_separators, StringSplitOptions.RemoveEmptyEntries)) {
+                string[] cells = row.Trim('[', ']').Split(cell_separators, StringSplitOptions.RemoveEmptyEntries);
                 var split_text = new List<string>();
                 string tmp_accumulator = "";
-                foreach (string cell in values_array_b) {
+                foreach (string cell in cells) {
                     // A space after a comma between cells is not part of the next cell; inside a
                     // quoted cell that holds commas it is.
                     string value = tmp_accumulator.Length == 0 ? cell.TrimStart() : cell;

@@ -84,7 +84,7 @@ namespace dordanix.Tools
             string buffer = "Received push:\n\n";
             foreach (var p in parameters)
             {
-                buffer += p.Key.ToString() + ": " + p.Value?.ToString() + "\n";
+                buffer += p.Key + ": " + p.Value?.ToString() + "\n";
             }
             buffer += "\n\n";
 
@@ -118,7 +118,7 @@ namespace dordanix.Tools
             {
                 parameters_as_string_array.Add(new string[]
                 {
-                    p.Key.ToString(), p.Value?.ToString() ?? ""
+                    p.Key, p.Value?.ToString() ?? ""
                 });
             }
             // A push with no email key yields "", which never matches the non-empty active email.
@@ -146,7 +146,7 @@ namespace dordanix.Tools
             foreach (var p in parameters)
             {
                 parameters_fixed.Add(new KeyValuePair<string, object>(
-                        p.Key.ToString().Replace("aps.alert.", ""),
+                        p.Key.Replace("aps.alert.", ""),
                         p.Value
                     )
                 );

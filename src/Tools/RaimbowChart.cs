@@ -32,7 +32,7 @@ namespace dordanix.Tools
             int pointsize = 10;
 
             // Step across the -10..10 range: 20 / 50 = 0.4, giving about 52 samples up to 10.4.
-            double part = (double)(action_range) * 2 / ((double)(bar_count));
+            double part = (double)action_range * 2 / bar_count;
 
             List<Microcharts.Entry> entries = new List<Entry>();
 
@@ -41,7 +41,7 @@ namespace dordanix.Tools
             string labvalue = (100 * percent).ToString();
             labvalue = labvalue.Substring(0, Math.Min(5, labvalue.Length)) + "%";
             if (percent > 0) { labvalue = "+" + labvalue; }
-            SKColor footer_color = new SKColor((byte)0, (byte)0, (byte)0);
+            SKColor footer_color = new SKColor(0, 0, 0);
             for (double i = action_range*-1; i <= action_range + part; i = i + part)
             {
                 // The first sample past percent (scaled to -1..1) turns alpha off for the rest,
@@ -120,7 +120,7 @@ namespace dordanix.Tools
                 })
                 {
                     // At least 2 pixels high so zero-height bars still show.
-                    var height = (float)Math.Max(2, Math.Abs(origin - p.Y));
+                    var height = Math.Max(2, Math.Abs(origin - p.Y));
                     
                     
                     canvas.DrawRect(SKRect.Create(
@@ -137,9 +137,8 @@ namespace dordanix.Tools
         private double getPercent(int i, int len)
         {
             var mid = len / 2.0;
-            var xPosition = i;
             // 0 at both ends, 1 in the middle: with 50 points, i = 25 gives 1 and i = 0 gives 0.
-            return 1 - Math.Abs(((mid - xPosition) / (mid)));
+            return 1 - Math.Abs(((mid - i) / (mid)));
         }
 
         protected void DrawPointsv2(SKCanvas canvas, SKPoint[] points)
@@ -168,7 +167,7 @@ namespace dordanix.Tools
 
                 int halo_radius = (int)(paint.TextSize * 2.1);
 
-                paint.Color = new SKColor((byte)255, (byte)255, (byte)255, (byte)200);
+                paint.Color = new SKColor(255, 255, 255, 200);
                 canvas.DrawCircle(width / 2, height / 2, halo_radius, paint);
 
                 paint.Color = color;

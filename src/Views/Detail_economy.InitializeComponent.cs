@@ -1,5 +1,3 @@
-using Microcharts;
-using SkiaSharp;
 using dordanix.Tools;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -179,7 +177,7 @@ namespace dordanix.Views
 
             var menuButton = new ImageButton
             {
-                Source = ((IMarkupExtension<ImageSource>)new ImageResourceExtension { Source = "Assets.Images.blue_icons.menu.png" }).ProvideValue(null),
+                Source = new ImageResourceExtension { Source = "Assets.Images.blue_icons.menu.png" }.ProvideValue(null),
                 Style = (Style)LookupResource("MenuIconMenu")
             };
             menuButton.Clicked += open_menu;
@@ -222,7 +220,7 @@ namespace dordanix.Views
 
             var reloadButton = new ImageButton
             {
-                Source = ((IMarkupExtension<ImageSource>)new ImageResourceExtension { Source = "Assets.Images.blue_icons.refresh_big.png" }).ProvideValue(null),
+                Source = new ImageResourceExtension { Source = "Assets.Images.blue_icons.refresh_big.png" }.ProvideValue(null),
                 BackgroundColor = Color.Transparent
             };
             reloadButton.Clicked += reload;

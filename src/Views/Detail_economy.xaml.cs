@@ -73,7 +73,7 @@ namespace dordanix.Views
         private List<string> getResumeParsedData()
         {
             double totalEuro = 0;
-            double totalUnitaEuro = 0;
+            double totalUc = 0;
             double totalVariationEuro = 0;
             foreach (Grid roomContainer in LayoutForToolBoxes.Children)
             {
@@ -103,13 +103,13 @@ namespace dordanix.Views
                 double roomVariationEsimate = stringToDouble(variation_euro);
 
                 totalEuro += roomTotalEuro;
-                totalUnitaEuro += roomTotalUc;
+                totalUc += roomTotalUc;
                 totalVariationEuro += roomVariationEsimate;
             }
 
             // Total cost = consumption share + fixed share, for example 850,5 + 120 = 970,5.
             double totalCost = totalEuro + quotaInfo;
-            List<string> result = new List<string>() { "UC " + formatLabel(totalUnitaEuro.ToString("0.#####")), "€ " + formatLabel(quotaInfo.ToString("0.#####")), "€ " + formatLabel(totalEuro.ToString("0.#####")), "€ " + formatLabel(totalCost.ToString("0.#####")) };
+            List<string> result = new List<string>() { "UC " + formatLabel(totalUc.ToString("0.#####")), "€ " + formatLabel(quotaInfo.ToString("0.#####")), "€ " + formatLabel(totalEuro.ToString("0.#####")), "€ " + formatLabel(totalCost.ToString("0.#####")) };
 
             // The sign is removed before formatting and added back in front of the euro sign,
             // giving "+€ 12,5" or "-€ 12,5".
@@ -126,13 +126,13 @@ namespace dordanix.Views
         private View getResumeBox()
         {
             List<string> toolsSum = getResumeParsedData();
-            string variationPercent = toolsSum.ElementAt(4);
+            string variationText = toolsSum.ElementAt(4);
             Color variationColor;
             // "--" gets the neutral colour. Otherwise a leading '-' (a saving) is green and an
             // increase is red.
-            if (variationPercent == "--") variationColor = (Color)Xamarin.Forms.Application.Current.Resources["OpaqueBackground"];
+            if (variationText == "--") variationColor = (Color)Xamarin.Forms.Application.Current.Resources["OpaqueBackground"];
             else
-                variationColor = variationPercent[0] == '-' ? Color.Green : Color.Red;
+                variationColor = variationText[0] == '-' ? Color.Green : Color.Red;
 
             Grid container = new Grid { RowSpacing = 0, ColumnSpacing = 0 };
             // The row index is one past the last room row.
@@ -265,20 +265,20 @@ namespace dordanix.Views
             gridAdd(toolBody, tool1, 0, 0);
             gridAdd(toolBody, valsContainer, 0, 1);
 
-            Label label1 = new Label { Text = "Regolazione" };
-            label1.Style = (Style)Resources["EconomyInnerTitle"];
+            Label regolazioneLabel = new Label { Text = "Regolazione" };
+            regolazioneLabel.Style = (Style)Resources["EconomyInnerTitle"];
 
             Frame secondToolSeparator = new Frame { Padding = 0, BackgroundColor = Color.Transparent, HasShadow = false };
                        
 
             // --->
-            ImageButton b1 = new ImageButton { Source = ImageSource.FromResource("dordanix.Assets.Images.blue_icons.plus.png") };
-            b1.Style = (Style)Resources["EconomyBtnPlus"];
-            Frame SecondToolSep = new Frame { Style = (Style)Resources["ButtonSeparator"] };
+            ImageButton plusButton = new ImageButton { Source = ImageSource.FromResource("dordanix.Assets.Images.blue_icons.plus.png") };
+            plusButton.Style = (Style)Resources["EconomyBtnPlus"];
+            Frame buttonSeparator = new Frame { Style = (Style)Resources["ButtonSeparator"] };
 
             // <---
-            ImageButton b0 = new ImageButton { Source = ImageSource.FromResource("dordanix.Assets.Images.blue_icons.minus.png") };
-            b0.Style = (Style)Resources["EconomyBtnMinus"];
+            ImageButton minusButton = new ImageButton { Source = ImageSource.FromResource("dordanix.Assets.Images.blue_icons.minus.png") };
+            minusButton.Style = (Style)Resources["EconomyBtnMinus"];
             Frame ThirdToolSep = new Frame { Padding = 0, BackgroundColor = Color.Transparent, HasShadow = false };
             //EO 2 btns line
 
@@ -286,15 +286,15 @@ namespace dordanix.Views
             if (e.show_buttons)
             {
                 //let functions takes care of buttons clicks
-                b1.Clicked += (object sender, EventArgs args) => { plus_btn(sender, args); };
-                b0.Clicked += (object sender, EventArgs args) => { minus_btn(sender, args); };
-                b1.Opacity = 1;
-                b0.Opacity = 1;
+                plusButton.Clicked += (object sender, EventArgs args) => { plus_btn(sender, args); };
+                minusButton.Clicked += (object sender, EventArgs args) => { minus_btn(sender, args); };
+                plusButton.Opacity = 1;
+                minusButton.Opacity = 1;
             }
             else
             { //no button allowed on this eco_data
-                b1.Opacity = 0.5;
-                b0.Opacity = 0.5;
+                plusButton.Opacity = 0.5;
+                minusButton.Opacity = 0.5;
             }
 
             Label ecoHeatLabel = new Label { Text = neutral_Label };
@@ -304,13 +304,13 @@ namespace dordanix.Views
             ecoEuroLabel.Style = (Style)Resources["EconomyInnerTitle"];
 
             // Both values start at step 0, the usual setting.
-            Label eurosEcoValue = new Label { Text = getRoomEco(e, 0, false) };
-            eurosEcoValue.Style = (Style)Resources["EconomyVoiceBox"];
+            Label ucEcoValue = new Label { Text = getRoomEco(e, 0, false) };
+            ucEcoValue.Style = (Style)Resources["EconomyVoiceBox"];
 
-            Label fractionEcoValue = new Label { Text = getRoomEco(e, 0, true) };
+            Label eurosEcoValue = new Label { Text = getRoomEco(e, 0, true) };
             // Without euro access the euro fields stay in the layout but use a blank style, so the
             // Label indices do not change.
-            fractionEcoValue.Style = (Style)Resources[userCanSeeEuroFields ? "EconomyVoiceBox" : "EconomyVoiceBoxBlank"];
+            eurosEcoValue.Style = (Style)Resources[userCanSeeEuroFields ? "EconomyVoiceBox" : "EconomyVoiceBoxBlank"];
 
             Frame valueSeparator = new Frame { Padding = 0, BackgroundColor = Color.Transparent, HasShadow = false };
 
@@ -320,13 +320,13 @@ namespace dordanix.Views
             Label eurosEcoVariationValue = new Label { Text = "--" };
             eurosEcoVariationValue.Style = (Style)Resources[userCanSeeEuroFields ? "EconomyVoiceBox" : "EconomyVoiceBoxBlank"];
 
-            gridAdd(tool1, label1, 0, 0);
+            gridAdd(tool1, regolazioneLabel, 0, 0);
 
             gridAdd(tool1, secondToolSeparator, 1, 0);
 
-            gridAdd(tool1, b1, 2, 0);
-            gridAdd(tool1, SecondToolSep, 3, 0);
-            gridAdd(tool1, b0, 4, 0);
+            gridAdd(tool1, plusButton, 2, 0);
+            gridAdd(tool1, buttonSeparator, 3, 0);
+            gridAdd(tool1, minusButton, 4, 0);
 
             gridAdd(tool1, ThirdToolSep, 5, 0);
 
@@ -335,8 +335,8 @@ namespace dordanix.Views
             gridAdd(tool1, ecoHeatLabel, 6, 0);
 
             gridAdd(valsContainer, ecoEuroLabel, 0, 0);
-            gridAdd(valsContainer, eurosEcoValue, 1, 0);
-            gridAdd(valsContainer, fractionEcoValue, 2, 0);
+            gridAdd(valsContainer, ucEcoValue, 1, 0);
+            gridAdd(valsContainer, eurosEcoValue, 2, 0);
 
             gridAdd(valsContainer, valueSeparator, 3, 0);
 
@@ -533,8 +533,8 @@ namespace dordanix.Views
         /// </summary>
         private void updateToolBox(List<View> l, int i)
         {
-            Label tot_euro = (Label)l[2];
-            Label tot_uc = (Label)l[3];
+            Label tot_uc = (Label)l[2];
+            Label tot_euro = (Label)l[3];
             Label tot_variazione = (Label)l[5];
             Label nome_stanza_lbl = (Label)l[6];
             foreach (EcoData e in eco_data)
@@ -543,9 +543,9 @@ namespace dordanix.Views
                 // be written into this one box.
                 if (e.room_name.ToUpper() == nome_stanza_lbl.Text)
                 {
-                    tot_euro.Text = getRoomEco(e, i, false);
-                    tot_uc.Text = getRoomEco(e, i, true);
-                    setRoomEcoDifference(e, tot_uc.Text, tot_variazione);
+                    tot_uc.Text = getRoomEco(e, i, false);
+                    tot_euro.Text = getRoomEco(e, i, true);
+                    setRoomEcoDifference(e, tot_euro.Text, tot_variazione);
                 }
             }
         }
@@ -591,14 +591,14 @@ namespace dordanix.Views
             //tot_euro = calcolo euro
             //tot_variazione = calcolo variazione
 
-            Grid p0 = (Grid)b.Parent;
+            Grid toolColumn = (Grid)b.Parent;
             // The button's parent is tool1, and tool1's parent is toolBody. Going up one more
             // level reaches the room container, where child 0 is the room name.
-            Grid p1 = (Grid)p0.Parent.Parent;
-            Grid valsContainer = (Grid)((Grid)p0.Parent).Children[1];
+            Grid roomContainer = (Grid)toolColumn.Parent.Parent;
+            Grid valsContainer = (Grid)((Grid)toolColumn.Parent).Children[1];
 
-            Label targetPercent = (Label)p0.Children[p0.Children.Count - 1];
-            Label nomestanza_lbl = (Label)p1.Children[0];
+            Label targetPercent = (Label)toolColumn.Children[toolColumn.Children.Count - 1];
+            Label nomestanza_lbl = (Label)roomContainer.Children[0];
 
             List<View> l = new List<View>();
             l.Add(targetPercent);

@@ -147,8 +147,7 @@ namespace dordanix.Views
 
 		private static ImageSource ImageFromResource(string source)
 		{
-			IMarkupExtension<ImageSource> extension = new ImageResourceExtension { Source = source };
-			return extension.ProvideValue(null);
+			return new ImageResourceExtension { Source = source }.ProvideValue(null);
 		}
 
 		private static void AddRows(Grid grid, params double[] heights)

@@ -36,22 +36,22 @@ namespace dordanix.Views
                 DisplayAlert("Errore", "Non è stato possibile caricare i dati di questa locazione", "Ok");
             } else {
                 current_location_info = locations[0];
-                Condominio.Text = validateInput(current_location_info.condominio);
-                Indirizzo.Text = validateInput(current_location_info.indirizzo);
-                Civico.Text = validateInput(current_location_info.civico);
-                Citta.Text = validateInput(current_location_info.citta);
-                Interno.Text = validateInput(current_location_info.interno);
-                Piano.Text = validateInput(current_location_info.piano);
-                Scala.Text = validateInput(current_location_info.scala);
-                Inquilino.Text = validateInput(current_location_info.inquilino);
-                Proprietario.Text = validateInput(current_location_info.proprietario);
+                Condominio.Text = dashIfEmpty(current_location_info.condominio);
+                Indirizzo.Text = dashIfEmpty(current_location_info.indirizzo);
+                Civico.Text = dashIfEmpty(current_location_info.civico);
+                Citta.Text = dashIfEmpty(current_location_info.citta);
+                Interno.Text = dashIfEmpty(current_location_info.interno);
+                Piano.Text = dashIfEmpty(current_location_info.piano);
+                Scala.Text = dashIfEmpty(current_location_info.scala);
+                Inquilino.Text = dashIfEmpty(current_location_info.inquilino);
+                Proprietario.Text = dashIfEmpty(current_location_info.proprietario);
             }
         }
 
         /// <summary>
         /// Null or empty values show as "-". Whitespace-only values pass through unchanged.
         /// </summary>
-        String validateInput(String input) {
+        String dashIfEmpty(String input) {
             if(String.IsNullOrEmpty(input)) {
                 return "-";
             } else {
