@@ -281,11 +281,11 @@ namespace dordanix.Views
                 consumes_grid.RowDefinitions.Add(new RowDefinition() { Height = 20 });
                 consumes_grid.RowDefinitions.Add(new RowDefinition() { Height = 2 });
 
-                Label label_label = new Label() { Text = "Confronto non disponibile" };
-                label_label.Style = (Style)Application.Current.Resources["NotAvailContronto"];
+                Label not_available_label = new Label() { Text = "Confronto non disponibile" };
+                not_available_label.Style = (Style)Application.Current.Resources["NotAvailContronto"];
 
-                Grid.SetRow(label_label, 0);
-                Grid.SetColumn(label_label, 0);
+                Grid.SetRow(not_available_label, 0);
+                Grid.SetColumn(not_available_label, 0);
 
                 var sep0 = new Frame() { Style = (Style)Application.Current.Resources["SeparatorFrame"], IsVisible = false };
                 Grid.SetRow(sep0, 1);
@@ -295,7 +295,7 @@ namespace dordanix.Views
                 Grid.SetRow(sep3, 2);
                 Grid.SetColumn(sep3, 0);
 
-                consumes_grid.Children.Add(label_label);
+                consumes_grid.Children.Add(not_available_label);
                 consumes_grid.Children.Add(sep0);
                 consumes_grid.Children.Add(sep3);
             } else

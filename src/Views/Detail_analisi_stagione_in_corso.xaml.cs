@@ -30,7 +30,7 @@ namespace dordanix.Views
 
             GridContainer.Margin = new Thickness(0, Values.GetPercent((int)chartView.Height, 10), 0, 0);
 
-            bool ok = await ViewModel.LoadItems();
+            await ViewModel.LoadItems();
 
             GridContainer.Margin = new Thickness(0, Values.GetPercent((int)chartView.Height, 10), 0, 0);
 
@@ -42,9 +42,9 @@ namespace dordanix.Views
         async void open_menu(object s, EventArgs e)
         {
 
-            INavTools nt = DependencyService.Get<INavTools>();
+            INavTools navTools = DependencyService.Get<INavTools>();
 
-            await nt.OpenMainMenuAsync(typeof(Detail_analisi_stagione_in_corso));
+            await navTools.OpenMainMenuAsync(typeof(Detail_analisi_stagione_in_corso));
 
             return;
         }
@@ -54,7 +54,7 @@ namespace dordanix.Views
 
             GridContainer.Margin = new Thickness(0, Values.GetPercent((int)chartView.Height, 10), 0, 0);
 
-            bool ok = await ViewModel.LoadItems();
+            await ViewModel.LoadItems();
 
             GridContainer.Margin = new Thickness(0, Values.GetPercent((int)chartView.Height, 10), 0, 0);
 
@@ -63,8 +63,8 @@ namespace dordanix.Views
 
         protected override bool OnBackButtonPressed()
         {
-            INavTools nt = DependencyService.Get<INavTools>();
-            nt.CloseAsync();
+            INavTools navTools = DependencyService.Get<INavTools>();
+            navTools.CloseAsync();
             return true;
         }
     }

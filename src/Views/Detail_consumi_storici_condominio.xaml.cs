@@ -35,7 +35,7 @@ namespace dordanix.Views
 
             // The cast throws unless the chart returned for "cbar" is a BarChart.
             Microcharts.BarChart barChart = (Microcharts.BarChart)Services.ChartService.getChart("cbar");
-            barChart.Entries = fromStoricConsumptionToEntries(Services.DataService.GetStoricCond()) as List<Microcharts.Entry>;
+            barChart.Entries = fromStoricConsumptionToEntries(Services.DataService.GetStoricCond());
 
             // The chart is assigned only after its entries are rebuilt, so each appearance shows
             // fresh data.

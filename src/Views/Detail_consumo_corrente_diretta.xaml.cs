@@ -47,27 +47,27 @@ namespace dordanix.Views
 		{
 			StackLayout stackLayout = new StackLayout
 			{
-				Spacing = 0.0,
+				Spacing = 0,
 				Orientation = StackOrientation.Vertical
 			};
-			Label val = new Label
+			Label titleLabel = new Label
 			{
 				Text = title,
 				Style = (Style)Resources["ConsumoCorrenteDirettaTitle"]
 			};
-			Label value2 = new Label
+			Label valueLabel = new Label
 			{
 				Text = value,
 				Style = (Style)Resources["ConsumoCorrenteDirettaValue"]
 			};
-			stackLayout.Children.Add(val);
-			stackLayout.Children.Add(value2);
+			stackLayout.Children.Add(titleLabel);
+			stackLayout.Children.Add(valueLabel);
 			// SeparatorFrame is defined in the application resources, not in this page's
 			// dictionary, so the page's own Resources lookup would not find it.
 			stackLayout.Children.Add(new Frame
 			{
 				Style = (Style)Application.Current.Resources["SeparatorFrame"],
-				HeightRequest = 2.0
+				HeightRequest = 2
 			});
 			return stackLayout;
 		}

@@ -94,27 +94,27 @@ namespace dordanix.Views
             {
                 n = 0;
             }
-            else if ((-0.5) <= current && current < (-0.25))
+            else if (-0.5 <= current && current < -0.25)
             {
                 n = 1;
             }
-            else if ((-0.25) <= current && current < (-0.05))
+            else if (-0.25 <= current && current < -0.05)
             {
                 n = 2;
             }
-            else if ((-0.05) <= current && current < 0)
+            else if (-0.05 <= current && current < 0)
             {
                 n = 3;
             }
-            else if (0 <= current && current < (0.05))
+            else if (0 <= current && current < 0.05)
             {
                 n = 4;
             }
-            else if ((0.05) <= current && current < (0.25))
+            else if (0.05 <= current && current < 0.25)
             {
                 n = 5;
             }
-            else if ((0.25) <= current && current < (0.5))
+            else if (0.25 <= current && current < 0.5)
             {
                 n = 6;
             }

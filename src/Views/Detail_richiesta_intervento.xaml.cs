@@ -14,7 +14,7 @@ namespace dordanix.Views
     public partial class Detail_richiesta_intervento : ContentPage
     {
 
-        private int FIlE_SIZE_KYLOBYTE_LIMIT=45;
+        private int FILE_SIZE_KILOBYTE_LIMIT=45;
         private int COMPRESSION_LEVEL=25;
         private int MAX_DIMENSION=480;
 
@@ -71,7 +71,7 @@ namespace dordanix.Views
                 Label label =new Label()
                 {
                     Text = "• " + option,
-                    Style = (Style)base.Resources["doneLabel"]
+                    Style = (Style)Resources["doneLabel"]
                 };
                 Grid.SetRow(label, row);
                 Grid.SetColumn(label, 0);
@@ -125,7 +125,7 @@ namespace dordanix.Views
             Label result = new Label()
             {
                 Text = voice,
-                Style = (Style)base.Resources["SelectVoice"],
+                Style = (Style)Resources["SelectVoice"],
              
             };
  
@@ -282,7 +282,7 @@ namespace dordanix.Views
             stream.Dispose();
             // From here on the page measures size by this Base64 text, not by the raw bytes.
             this.imageBase64 = Convert.ToBase64String(byteData);
-            this.file_size_current.Text = get_reduced_string_file_size( 1000, "KB") + " (limite " + (this.FIlE_SIZE_KYLOBYTE_LIMIT).ToString()+"KB)";
+            this.file_size_current.Text = get_reduced_string_file_size( 1000, "KB") + " (limite " + (this.FILE_SIZE_KILOBYTE_LIMIT).ToString()+"KB)";
 
             this.setPreviewVisibility(true);
         }
@@ -322,10 +322,10 @@ namespace dordanix.Views
         {
 
             DebugService.log(this.get_file_size().ToString());
-            DebugService.log((this.FIlE_SIZE_KYLOBYTE_LIMIT * 1000).ToString());
+            DebugService.log((this.FILE_SIZE_KILOBYTE_LIMIT * 1000).ToString());
             // The check is inclusive, so exactly 45 * 1000 = 45000 characters is already refused.
             // When no photo is attached the size is 0 and the check passes.
-            return this.get_file_size() >= this.FIlE_SIZE_KYLOBYTE_LIMIT*1000;
+            return this.get_file_size() >= this.FILE_SIZE_KILOBYTE_LIMIT*1000;
         }
 
 

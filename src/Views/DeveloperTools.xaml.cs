@@ -48,7 +48,6 @@ namespace dordanix.Views
 
         void addVoice(string voice)
         {
-             var childrens = target.Children;
 
              Label label = new Label
              {
@@ -57,7 +56,7 @@ namespace dordanix.Views
 
              };
 
-             childrens.Add(label);
+             target.Children.Add(label);
          }
         //event on back click
         public void back(object sender, EventArgs e)

@@ -13,7 +13,7 @@ namespace dordanix.Views
     public partial class LoadingPleaseWaitPage : ContentPage
     {
         public static int LOGIN = 0, UPDATE = 1, UPDATE_BACK = 2;
-        private static int operation = 0;
+        private static int operation = LOGIN;
 
         public LoadingPleaseWaitPage()
         {

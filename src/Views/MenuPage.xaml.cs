@@ -164,7 +164,7 @@ namespace dordanix.Views
             };
             // Only button rows get a tap recognizer; the sender in row_clicked is therefore always
             // this grid.
-            addCLickListenerRow(target);
+            addClickListenerRow(target);
 
             target.RowDefinitions.Add(new RowDefinition { Height = new GridLength(32) });
             target.RowDefinitions.Add(new RowDefinition { Height = new GridLength(4) });
@@ -220,7 +220,7 @@ namespace dordanix.Views
             return target;
         }
 
-        private void addCLickListenerRow(View target)
+        private void addClickListenerRow(View target)
         {
             TapGestureRecognizer gestureRecognizer = new TapGestureRecognizer();
             gestureRecognizer.NumberOfTapsRequired = 1;

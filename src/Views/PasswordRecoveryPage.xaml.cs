@@ -16,7 +16,7 @@ namespace dordanix.Views {
             this.ftools = new FormsTool(this.page_top_level);
         }
 
-        private void register_Clicked(object sender, EventArgs e) {
+        private void recover_Clicked(object sender, EventArgs e) {
             if (this.ftools.lockBusy) return;
             if (this.inputsAreReady()) {
                 this.reset();
@@ -47,7 +47,7 @@ namespace dordanix.Views {
             this.ftools.lockBusy = true;
             WebResponseContent response = await RemoteWebService.passwordRecoveryAsync(Email);
             this.ftools.lockBusy = false;
-            if (response.valid_response == true) {
+            if (response.valid_response) {
                 await this.DisplayAlert("Fatto", "Una email per resettare la password è stata inviata all'indirizzo fornito.", "Ok");
                 NavigationService.navigate(nameof(LoginPage));
             }

@@ -97,14 +97,13 @@ namespace dordanix.Views
             // the request is in flight, preventing a duplicate registration.
             ftools.lockBusy = true;
             
-            WebResponseContent WRC = await RemoteWebService.registerRadAsync(email, name, surname, phone, fiscalcode, radcode, devcode);
+            WebResponseContent response = await RemoteWebService.registerRadAsync(email, name, surname, phone, fiscalcode, radcode, devcode);
             // Cleared as soon as the reply arrives, before any alert, so a failed attempt leaves
             // the form usable for a retry.
             ftools.lockBusy = false;
-            if (WRC.valid_response)
+            if (response.valid_response)
             {
-                SimpleResponse resp_model = new SimpleResponse();
-                List<string> resp = resp_model.loadAndSplit(WRC.content);
+                List<string> resp = new SimpleResponse().loadAndSplit(response.content);
                 // Reply fields are positional: flag, title, message. Fewer than three means the
                 // reply cannot be shown, but the user still goes to login below.
                 if (resp.Count >= 3)
